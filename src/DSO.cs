@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// String-keyed dictionary holding values of any type.
+/// </summary>
+public class DSO : Dictionary<string, object>
+{
+    // Methods
+    public DSO()
+    {
+        
+    }
+}

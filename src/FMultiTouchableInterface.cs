@@ -1,0 +1,8 @@
+/// <summary>
+/// All current touches arrive together in one array per call.
+/// </summary>
+public interface FMultiTouchableInterface
+{
+    // Methods
+    void HandleMultiTouch(FTouch[] touches);
+}

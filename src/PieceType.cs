@@ -1,0 +1,10 @@
+/// <summary>
+/// None is zero, so it is the default for unset fields.
+/// </summary>
+public enum PieceType
+{
+    None,
+    Tee,
+    Hole,
+    Play
+}
