@@ -12,6 +12,8 @@ public static class FSpriteExtension
         Vector2 vector = NBUtils.globalPostion(sprite);
         textureRect.x = vector.x - sprite.width / 2f;
         textureRect.y = vector.y - sprite.height / 2f;
+        textureRect.width = sprite.width;
+        textureRect.height = sprite.height;
         if (sprite.anchorX == 1f)
         {
             textureRect.x -= sprite.width / 2f;

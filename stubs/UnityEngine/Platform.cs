@@ -75,13 +75,16 @@ namespace UnityEngine {
     /// Values kept in the file at path, one "key=value" a line, or in memory while path is null.
     /// </summary>
     public static class PlayerPrefs {
-        public static string path;
+        static string _path;
         static Dictionary<string, string> _values;
-        static string _read;
+
+        /// <summary>
+        /// The host's part: setting it reads the values anew.
+        /// </summary>
+        public static string path { get { return _path; } set { _path = value; _values = null; } }
 
         static Dictionary<string, string> Values() {
-            if (_values == null || _read != path) {
-                _read = path;
+            if (_values == null) {
                 _values = path != null && File.Exists(path)
                     ? File.ReadAllLines(path).Select(l => l.Split('=', 2)).Where(kv => kv.Length == 2).ToDictionary(kv => kv[0], kv => kv[1])
                     : new Dictionary<string, string>();
@@ -106,8 +109,18 @@ namespace UnityEngine {
     /// </summary>
     public static class Resources {
         internal static bool loading;
+        static Dictionary<string, Object> _loaded = new Dictionary<string, Object>();
 
+        /// <summary>
+        /// The same asset for the same path, as in the engine.
+        /// </summary>
         public static Object Load(string path) {
+            Object asset;
+            if (!_loaded.TryGetValue(path, out asset)) { _loaded[path] = asset = Read(path); }
+            return asset;
+        }
+
+        static Object Read(string path) {
             string file = Path.Combine(AppContext.BaseDirectory, "Resources", path + ".prefab");
             if (!File.Exists(file)) { return null; }
             loading = true;
