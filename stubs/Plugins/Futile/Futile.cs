@@ -70,18 +70,14 @@ public class FScreen {
 
 /// <summary>
 /// No atlas files: every element is a blank elementSize square and every glyph glyphWidth by
-/// glyphHeight. Only the names of what was loaded are kept.
+/// glyphHeight, so loading reads nothing.
 /// </summary>
 public class FAtlasManager {
     public const float elementSize = 64f, glyphWidth = 20f, glyphHeight = 32f;
-    public readonly List<string> atlases = new List<string>();
-    public readonly List<string> fonts = new List<string>();
 
     public void LoadAtlas(string atlasPath) {
-        atlases.Add(atlasPath);
     }
 
     public void LoadFont(string name, string elementName, string configPath, float offsetX, float offsetY) {
-        fonts.Add(name);
     }
 }
