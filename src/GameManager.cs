@@ -306,7 +306,7 @@ public class GameManager : MonoBehaviour, OnStateLoadedListener
                 bounds2.max = new Vector3(Mathf.Ceil(bounds2.max.x), Mathf.Ceil(bounds2.max.y), Mathf.Ceil(bounds2.max.z));
 
                 if(  thisObj != lastPiece.gameObject
-                     && bounds1.Intersects(thisCol.bounds) )
+                     && bounds1.Intersects(bounds2) )
                 {
                     intersects = true;
                     
@@ -509,7 +509,7 @@ public class GameManager : MonoBehaviour, OnStateLoadedListener
             for(int j=0; j<mesh1.mesh.subMeshCount; j++)
             {
                 int[] tris = mesh1.mesh.GetTriangles(j);
-                for(int k=0; k+3<tris.Length; k+=3)
+                for(int k=0; k+2<tris.Length; k+=3)
                 {
                     int hits = 0;
                     for(int l=0; l<3; l++)
@@ -539,7 +539,7 @@ public class GameManager : MonoBehaviour, OnStateLoadedListener
             for(int j=0; j<mesh2.mesh.subMeshCount; j++)
             {
                 int[] tris = mesh2.mesh.GetTriangles(j);
-                for(int k=0; k+3<tris.Length; k+=3)
+                for(int k=0; k+2<tris.Length; k+=3)
                 {
                     int hits = 0;
                     for(int l=0; l<3; l++)

@@ -34,6 +34,30 @@ public class CourseTests {
     }
 
     [Fact]
+    public void SpawnBallDropsSeamFacesUpToTheLastTriangle() {
+        GameManager game = Rested();
+        List<GameObject> pieces = Pieces(game);
+        int[] rest = { 2, 6, 3, 3, 6, 7, 0, 1, 4, 1, 5, 4, 0, 4, 2, 2, 4, 6, 1, 3, 5, 3, 7, 5 }, back = { 0, 2, 1, 1, 2, 3 }, front = { 4, 5, 6, 5, 7, 6 };
+        Mesh exit = pieces[1].GetComponent<MeshFilter>().mesh, entry = pieces[2].GetComponent<MeshFilter>().mesh;
+        exit.SetTriangles(rest.Concat(back).Concat(front).ToArray(), 0);
+        entry.SetTriangles(rest.Concat(front).Concat(back).ToArray(), 0);
+        Scene.Call(game, "SpawnBall");
+        Assert.All(new[] { exit, entry }, m => Assert.Equal(new int[6], m.GetTriangles(0).Skip(30)));
+    }
+
+    [Fact]
+    public void NewPieceWithinAUnitOfAnOlderOneOverlapsItAndBacktracks() {
+        GameManager game = Scene.Start();
+        GameObject tee = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Course/tee001"));
+        tee.AddComponent<CoursePiece>();
+        GameObject side = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Course/play001"));
+        side.transform.position = new Vector3(-8.5f, 0f, 10f);
+        Scene.Set(game, "_pieces", new List<GameObject> { side, tee });
+        Scene.Call(game, "SpawnNewPiece");
+        Assert.Equal(new[] { side }, Pieces(game));
+    }
+
+    [Fact]
     public void DragShootsAgainstTheDragWithGuidesAndEdgeOrShortPressesShootNothing() {
         GameManager game = Rested();
         List<GameObject> guides = Scene.Get<List<GameObject>>(game, "_guideBalls");
