@@ -1,4 +1,4 @@
-// Issue 4: course, ball and physics through the example's scene; par, pools, CoursePiece, HSLColor rules.
+// Course, ball and physics through the example's scene; par, pools, CoursePiece, HSLColor rules.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Issue 5: the PlayerPrefs save (GameManager.Save/Load), its checksum, Block, NBInt and NBUtils.
+// The PlayerPrefs save (GameManager.Save/Load), its checksum, Block, NBInt and NBUtils.
 using System.IO;
 using UnityEngine;
 using Xunit;

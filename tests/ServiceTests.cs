@@ -1,4 +1,4 @@
-// Issue 6: the services as GameManager and the scene use them.
+// The services as GameManager and the scene use them.
 using System.Linq;
 using System.Text;
 using GooglePlayGames;
