@@ -2,7 +2,6 @@ using System;
 
 public static class Block
 {
-    // Methods
     public static string GetBlock(this string str, string key, int num = -2147483648)
     {
         // Opening and closing tags are identical, so the text between the first two matches is the

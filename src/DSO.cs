@@ -5,9 +5,4 @@ using System.Collections.Generic;
 /// </summary>
 public class DSO : Dictionary<string, object>
 {
-    // Methods
-    public DSO()
-    {
-        
-    }
 }

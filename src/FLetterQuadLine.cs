@@ -5,7 +5,6 @@ using UnityEngine;
 /// </summary>
 public struct FLetterQuadLine
 {
-    // Fields
     public Rect bounds;
 
     public int letterCount;

@@ -3,6 +3,5 @@
 /// </summary>
 public interface FMultiTouchableInterface
 {
-    // Methods
     void HandleMultiTouch(FTouch[] touches);
 }

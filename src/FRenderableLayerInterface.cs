@@ -3,6 +3,5 @@
 /// </summary>
 public interface FRenderableLayerInterface
 {
-    // Methods
     void Update(int depth);
 }

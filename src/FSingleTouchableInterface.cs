@@ -1,6 +1,5 @@
 public interface FSingleTouchableInterface
 {
-    // Methods
     bool HandleSingleTouchBegan(FTouch touch);
 
     void HandleSingleTouchMoved(FTouch touch);
@@ -9,6 +8,5 @@ public interface FSingleTouchableInterface
 
     void HandleSingleTouchCanceled(FTouch touch);
 
-    // Properties
     int touchPriority { get; }
 }

@@ -5,7 +5,6 @@ using UnityEngine;
 /// </summary>
 public struct FTouch
 {
-    // Fields
     public int fingerId;
 
     public Vector2 position;

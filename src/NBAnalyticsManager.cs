@@ -2,12 +2,6 @@ using UnityEngine;
 
 public class NBAnalyticsManager : MonoBehaviour
 {
-    // Methods
-    public NBAnalyticsManager()
-    {
-        
-    }
-
     /// <summary>
     /// Only iPhone and Android start a Flurry session. Other platforms start none, yet LogEvent
     /// still calls the plugin.
@@ -38,6 +32,5 @@ public class NBAnalyticsManager : MonoBehaviour
         FlurryPlugin.instance.LogEvent(eventId, eventParamKey, eventParamVal);
     }
 
-    // Fields
     public static NBAnalyticsManager instance;
 }

@@ -5,7 +5,6 @@ using System;
 /// </summary>
 public class NBInt
 {
-    // Methods
     public NBInt(int i, string salt = "")
     {
         this._int = i;
@@ -77,7 +76,6 @@ public class NBInt
         return result;
     }
 
-    // Fields
     private int _int;
     private string _salt;
     private string _hash;
