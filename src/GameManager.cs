@@ -1359,19 +1359,19 @@ public class GameManager : MonoBehaviour, OnStateLoadedListener
         string gamestr = PlayerPrefs.GetString("gamestr", string.Empty);
         if(gamestr.Length > 0)
         {
-            _totalShots = long.Parse(Block.GetBlock(gamestr, "totalShots", int.MinValue));
-            _holeShots = long.Parse(Block.GetBlock(gamestr, "holeShots", int.MinValue));
-            _holeNumber = long.Parse(Block.GetBlock(gamestr, "holeNumber", int.MinValue));
-            _ballsLeft = int.Parse(Block.GetBlock(gamestr, "ballsLeft", int.MinValue));
-            _refills = int.Parse(Block.GetBlock(gamestr, "refills", int.MinValue));
-            if(Block.HasBlock(gamestr, "ballX", int.MinValue))
+            _totalShots = long.Parse(Block.GetBlock(gamestr, "totalShots"));
+            _holeShots = long.Parse(Block.GetBlock(gamestr, "holeShots"));
+            _holeNumber = long.Parse(Block.GetBlock(gamestr, "holeNumber"));
+            _ballsLeft = int.Parse(Block.GetBlock(gamestr, "ballsLeft"));
+            _refills = int.Parse(Block.GetBlock(gamestr, "refills"));
+            if(Block.HasBlock(gamestr, "ballX"))
             {
-                _savedBallPos = new Vector3(float.Parse(Block.GetBlock(gamestr, "ballX", int.MinValue)),
-                                            float.Parse(Block.GetBlock(gamestr, "ballY", int.MinValue)),
-                                            float.Parse(Block.GetBlock(gamestr, "ballZ", int.MinValue)));
+                _savedBallPos = new Vector3(float.Parse(Block.GetBlock(gamestr, "ballX")),
+                                            float.Parse(Block.GetBlock(gamestr, "ballY")),
+                                            float.Parse(Block.GetBlock(gamestr, "ballZ")));
             }
             
-            string check = Block.GetBlock(gamestr, "chk", int.MinValue);
+            string check = Block.GetBlock(gamestr, "chk");
             int ichk = NBUtils.fromBase26(check);
             int val = (ichk - 7) / 42;
             if(val != _totalShots + _holeShots + _holeNumber + _ballsLeft)
@@ -1390,20 +1390,20 @@ public class GameManager : MonoBehaviour, OnStateLoadedListener
     {
         Debug.Log("SAVING!");
         string gamestr = string.Empty;
-        gamestr += Block.Val("totalShots", _totalShots, int.MinValue);
-        gamestr += Block.Val("holeShots", _holeShots, int.MinValue);
-        gamestr += Block.Val("holeNumber", _holeNumber, int.MinValue);
-        gamestr += Block.Val("ballsLeft", _ballsLeft, int.MinValue);
-        gamestr += Block.Val("refills", _refills, int.MinValue);
+        gamestr += Block.Val("totalShots", _totalShots);
+        gamestr += Block.Val("holeShots", _holeShots);
+        gamestr += Block.Val("holeNumber", _holeNumber);
+        gamestr += Block.Val("ballsLeft", _ballsLeft);
+        gamestr += Block.Val("refills", _refills);
 
         if(_ball != null && _ball.rigidbody.IsSleeping())
         {
-            gamestr += Block.Val("ballX", _ball.transform.position.x, int.MinValue);
-            gamestr += Block.Val("ballY", _ball.transform.position.y, int.MinValue);
-            gamestr += Block.Val("ballZ", _ball.transform.position.z, int.MinValue);
+            gamestr += Block.Val("ballX", _ball.transform.position.x);
+            gamestr += Block.Val("ballY", _ball.transform.position.y);
+            gamestr += Block.Val("ballZ", _ball.transform.position.z);
         }
 
-        gamestr += Block.Val("chk", NBUtils.toBase26((_totalShots + _holeShots + _holeNumber + _ballsLeft) * 42 + 7), int.MinValue);
+        gamestr += Block.Val("chk", NBUtils.toBase26((_totalShots + _holeShots + _holeNumber + _ballsLeft) * 42 + 7));
         
         Debug.Log(gamestr);
 
@@ -1443,8 +1443,8 @@ public class GameManager : MonoBehaviour, OnStateLoadedListener
         string localstr = System.Text.Encoding.Default.GetString(local);
         string serverstr = System.Text.Encoding.Default.GetString(server);
 
-        long lHoleNum = long.Parse(Block.GetBlock(localstr, "holeNumber", int.MinValue));
-        long sHoleNum = long.Parse(Block.GetBlock(serverstr, "holeNumber", int.MinValue));
+        long lHoleNum = long.Parse(Block.GetBlock(localstr, "holeNumber"));
+        long sHoleNum = long.Parse(Block.GetBlock(serverstr, "holeNumber"));
 
         if(lHoleNum < sHoleNum)
         {
@@ -1467,11 +1467,11 @@ public class GameManager : MonoBehaviour, OnStateLoadedListener
     {
         if(block.Length > 0)
         {
-            long totalShots = long.Parse(Block.GetBlock(block, "totalShots", int.MinValue));
-            long holeShots = long.Parse(Block.GetBlock(block, "holeShots", int.MinValue));
-            long holeNumber = long.Parse(Block.GetBlock(block, "holeNumber", int.MinValue));
-            long ballsLeft = int.Parse(Block.GetBlock(block, "ballsLeft", int.MinValue));
-            long refills = int.Parse(Block.GetBlock(block, "refills", int.MinValue));
+            long totalShots = long.Parse(Block.GetBlock(block, "totalShots"));
+            long holeShots = long.Parse(Block.GetBlock(block, "holeShots"));
+            long holeNumber = long.Parse(Block.GetBlock(block, "holeNumber"));
+            long ballsLeft = int.Parse(Block.GetBlock(block, "ballsLeft"));
+            long refills = int.Parse(Block.GetBlock(block, "refills"));
 
             if(_shouldReturn && _holeNumber == holeNumber - 1)
             {
@@ -1479,7 +1479,7 @@ public class GameManager : MonoBehaviour, OnStateLoadedListener
                 return;
             }
             
-            string check = Block.GetBlock(block, "chk", int.MinValue);
+            string check = Block.GetBlock(block, "chk");
             int ichk = NBUtils.fromBase26(check);
             int val = (ichk - 7) / 42;
             if(val == totalShots + holeShots + holeNumber + ballsLeft)
