@@ -26,11 +26,11 @@ public struct HSLColor
 
     public HSLColor(UnityEngine.Color c)
     {
-        HSLColor hSLColor = HSLColor.FromRGBA(c);
-        this.h = hSLColor.h;
-        this.s = hSLColor.s;
-        this.l = hSLColor.l;
-        this.a = hSLColor.a;
+        HSLColor hsl = HSLColor.FromRGBA(c);
+        this.h = hsl.h;
+        this.s = hsl.s;
+        this.l = hsl.l;
+        this.a = hsl.a;
     }
 
     /// <summary>
@@ -39,64 +39,62 @@ public struct HSLColor
     /// </summary>
     public static HSLColor FromRGBA(UnityEngine.Color c)
     {
-        float num = c.a;
-        float num2 = UnityEngine.Mathf.Min(UnityEngine.Mathf.Min(c.r, c.g), c.b);
-        float num3 = UnityEngine.Mathf.Max(UnityEngine.Mathf.Max(c.r, c.g), c.b);
-        float num4 = (num2 + num3) / 2f;
+        float min = UnityEngine.Mathf.Min(UnityEngine.Mathf.Min(c.r, c.g), c.b);
+        float max = UnityEngine.Mathf.Max(UnityEngine.Mathf.Max(c.r, c.g), c.b);
+        float l = (min + max) / 2f;
         float h;
         float s;
-        if (num2 == num3)
+        if (min == max)
         {
-            s = (h = 0f);
+            s = h = 0f;
         }
         else
         {
-            float num5 = num3 - num2;
+            float delta = max - min;
             // Below half lightness the spread is divided by max+min, otherwise by 2-(max+min).
             // Pure red (1,0,0) has l 0.5, giving 1/(2-1) = 1.
-            s = ((double)num4 >= 0.5) ? (num5 / (2f - (num3 + num2))) : (num5 / (num3 + num2));
+            s = (l >= 0.5f) ? (delta / (2f - (max + min))) : (delta / (max + min));
             h = 0f;
-            if (c.r == num3)
+            if (c.r == max)
             {
-                h = (c.g - c.b) / num5;
+                h = (c.g - c.b) / delta;
             }
-            else if (c.g == num3)
+            else if (c.g == max)
             {
-                h = 2f + (c.b - c.r) / num5;
+                h = 2f + (c.b - c.r) / delta;
             }
-            else if (c.b == num3)
+            else if (c.b == max)
             {
-                h = 4f + (c.r - c.g) / num5;
+                h = 4f + (c.r - c.g) / delta;
             }
             // Repeat wraps negative sector values: magenta (1,0,1) gives (0-1)/1 = -1, so -60,
             // stored as 300.
             h = UnityEngine.Mathf.Repeat(h * 60f, 360f);
         }
-        return new HSLColor(h, s, num4, num);
+        return new HSLColor(h, s, l, c.a);
     }
 
     public UnityEngine.Color ToRGBA()
     {
-        float a = this.a;
-        // num is the top of the channel range and n below is the bottom, mirrored around l.
-        float num = (double)this.l <= 0.5 ? ((1f + this.s) * this.l) : (this.l + this.s - this.l * this.s);
-        float n = 2f * this.l - num;
+        // The channel range runs from bottom to top, mirrored around l.
+        float top = this.l <= 0.5f ? ((1f + this.s) * this.l) : (this.l + this.s - this.l * this.s);
+        float bottom = 2f * this.l - top;
         float r;
         float g;
         float b;
         if (this.s == 0f)
         {
-            g = (r = (b = this.l));
+            r = g = b = this.l;
         }
         else
         {
             // Red samples the hue 120 degrees ahead and blue 120 behind, so the shifted hue may
             // leave 0..360.
-            r = HSLColor.Value(n, num, this.h + 120f);
-            g = HSLColor.Value(n, num, this.h);
-            b = HSLColor.Value(n, num, this.h - 120f);
+            r = HSLColor.Value(bottom, top, this.h + 120f);
+            g = HSLColor.Value(bottom, top, this.h);
+            b = HSLColor.Value(bottom, top, this.h - 120f);
         }
-        return new UnityEngine.Color(r, g, b, a);
+        return new UnityEngine.Color(r, g, b, this.a);
     }
 
     private static float Value(float n1, float n2, float hue)
@@ -104,24 +102,22 @@ public struct HSLColor
         // Wrapping first lets h+120 and h-120 land back in 0..360. The result then ramps, holds,
         // ramps down and holds across the four bands.
         hue = UnityEngine.Mathf.Repeat(hue, 360f);
-        float result;
         if (hue < 60f)
         {
-            result = n1 + (n2 - n1) * hue / 60f;
+            return n1 + (n2 - n1) * hue / 60f;
         }
         else if (hue < 180f)
         {
-            result = n2;
+            return n2;
         }
         else if (hue < 240f)
         {
-            result = n1 + (n2 - n1) * (240f - hue) / 60f;
+            return n1 + (n2 - n1) * (240f - hue) / 60f;
         }
         else
         {
-            result = n1;
+            return n1;
         }
-        return result;
     }
 
     public static implicit operator HSLColor(UnityEngine.Color src)
