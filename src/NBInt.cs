@@ -21,20 +21,18 @@ public class NBInt
     {
         get
         {
-            int result;
             // If _int no longer matches its hash, the read returns zero and stores zero with a
             // fresh hash.
             if (NBUtils.CalculateMD5Hash(this._int.ToString() + NBInt._ss + this._salt) == this._hash)
             {
-                result = this._int;
+                return this._int;
             }
             else
             {
                 this._int = 0;
                 this.updateHash();
-                result = 0;
+                return 0;
             }
-            return result;
         }
         set
         {
@@ -55,25 +53,23 @@ public class NBInt
     {
         // Fewer than two parts or a wrong hash give zero. int.Parse throws on a non-numeric first
         // part.
-        string[] array = str.Split(new char[] { '.' });
-        NBInt result;
-        if (array.Length < 2)
+        string[] parts = str.Split(new char[] { '.' });
+        if (parts.Length < 2)
         {
-            result = new NBInt(0, salt);
+            return new NBInt(0, salt);
         }
         else
         {
-            int num = int.Parse(array[0]);
-            if (NBUtils.CalculateMD5Hash(num.ToString() + NBInt._ss + salt) == array[1])
+            int number = int.Parse(parts[0]);
+            if (NBUtils.CalculateMD5Hash(number.ToString() + NBInt._ss + salt) == parts[1])
             {
-                result = new NBInt(num, salt);
+                return new NBInt(number, salt);
             }
             else
             {
-                result = new NBInt(0, salt);
+                return new NBInt(0, salt);
             }
         }
-        return result;
     }
 
     private int _int;
