@@ -250,7 +250,7 @@ public class GameManager : MonoBehaviour, OnStateLoadedListener
 			{
 				curDiff = 0;
 			}
-			int teeIdx = (int)(RXRandom.Int() % _teeDiffPool[curDiff].Count);
+			int teeIdx = RXRandom.Int() % _teeDiffPool[curDiff].Count;
             GameObject prefab = _teeDiffPool[curDiff][teeIdx];
 
             GameObject obj = (GameObject)Instantiate(prefab, Vector3.zero, Quaternion.identity);
@@ -298,7 +298,7 @@ public class GameManager : MonoBehaviour, OnStateLoadedListener
             
             for(int i=0; i<_pieces.Count; i++)
             {
-                GameObject thisObj = (GameObject)_pieces[i];
+                GameObject thisObj = _pieces[i];
                 
                 Collider thisCol = thisObj.GetComponentInChildren<Collider>();
                 Bounds bounds2 = thisCol.bounds;
@@ -622,7 +622,7 @@ public class GameManager : MonoBehaviour, OnStateLoadedListener
         
         for(int i=0; i<_pieces.Count; i++)
         {
-            GameObject obj = (GameObject)_pieces[i];
+            GameObject obj = _pieces[i];
             Collider col = obj.GetComponentInChildren<Collider>();
             _courseBounds.Encapsulate(col.bounds);
         }
@@ -765,7 +765,7 @@ public class GameManager : MonoBehaviour, OnStateLoadedListener
             {
                 if(_ball.rigidbody.velocity.magnitude <= 0.4f && Physics.Raycast(_ball.transform.position, Vector3.down, 1.1f))
                 {
-                    if(!((MeshCollider)_pieces.Last().GetComponentInChildren<MeshCollider>()).bounds.Contains(_ball.transform.position)
+                    if(!_pieces.Last().GetComponentInChildren<MeshCollider>().bounds.Contains(_ball.transform.position)
                        || !(_ball.transform.position.y < _pieces.Last().transform.position.y))
                     {
                         Debug.Log("SLEEPING BALL...");
@@ -882,7 +882,7 @@ public class GameManager : MonoBehaviour, OnStateLoadedListener
             Color ptColor = new Color(1f,1f,1f, 0.5f);
             for(int i=0; i<_guideBalls.Count; i++)
             {
-                GameObject ball = (GameObject)_guideBalls[i];
+                GameObject ball = _guideBalls[i];
                 if(fmag >= maxLen * 3 * (i + 1))
                 {
                     ball.renderer.enabled = true;
@@ -951,11 +951,11 @@ public class GameManager : MonoBehaviour, OnStateLoadedListener
                     if(_holeShots == 1)
                     {
                         FSoundManager.PlaySound("hole_in_one");
-                        _addBalls = (int)GameManager.Par() - (int)_holeShots;
+                        _addBalls = GameManager.Par() - (int)_holeShots;
                     }
                     else if(_holeShots < GameManager.Par())
                     {
-                        _addBalls = (int)GameManager.Par() - (int)_holeShots;
+                        _addBalls = GameManager.Par() - (int)_holeShots;
                     }
                     else if(_holeShots == GameManager.Par())
                     {
@@ -1092,7 +1092,7 @@ public class GameManager : MonoBehaviour, OnStateLoadedListener
 		if(!Application.isEditor && Social.localUser.authenticated)
         {
 			Social.ReportScore(_cHoleNumber, "LEADERBOARD_HOLE_ID", null);
-            Social.ReportScore((long)(-1 * _ballsLeft), "LEADERBOARD_BALLS_ID", null);
+            Social.ReportScore(-1 * _ballsLeft, "LEADERBOARD_BALLS_ID", null);
 		}
 
         if(advance)
