@@ -37,7 +37,6 @@ public static class Block
     /// </summary>
     public static string Val(string key, object value, int num = int.MinValue)
     {
-        return "[" + key + ((num != int.MinValue) ? num.ToString() : string.Empty) + "]" + value.ToString()
-            + "[" + key + ((num != int.MinValue) ? num.ToString() : string.Empty) + "]";
+        return Start(key, num) + value.ToString() + End(key, num);
     }
 }
